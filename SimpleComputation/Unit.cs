@@ -1,0 +1,7 @@
+namespace SimpleComputation {
+	/// <summary>
+	/// The result of a computation that has no result.
+	/// </summary>
+	public struct Unit {
+	}
+}
