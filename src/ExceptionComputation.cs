@@ -14,7 +14,7 @@ namespace SimpleComputation.WpfDemo {
 
 			// Cancelling only works if requested before this line; the throw then surfaces as the
 			// error outcome.
-			throw new  InvalidOperationException("Oops.");
+			throw new  InvalidOperationException("Oops");
 		}
 	}
 }
