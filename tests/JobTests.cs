@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using SimpleComputation.WpfDemo;
 using Xunit;
 
 namespace SimpleComputation.WpfDemo.Tests {
