@@ -2,9 +2,6 @@ using System;
 using System.Threading;
 
 namespace SimpleComputation.WpfDemo {
-	using System;
-	using System.Threading;
-
 	class ExceptionComputation : Computation {
 		protected override Unit OnRun() {
 			// The status is reported first so the log shows it during the three-second wait before
@@ -14,7 +11,7 @@ namespace SimpleComputation.WpfDemo {
 
 			// Cancelling only works if requested before this line; the throw then surfaces as the
 			// error outcome.
-			throw new  InvalidOperationException("Oops");
+			throw new InvalidOperationException("Oops");
 		}
 	}
 }
