@@ -101,7 +101,7 @@ namespace SimpleComputation.WpfDemo {
 					Returned = string.Format("The computation returned '{0}'.", r);
 				})
 				.WhenCancelled(() => { // log cancellation
-					Returned = string.Format("The computation was cancelled.");
+					Returned = "The computation was cancelled.";
 				})
 				.WhenError(e => { // log error
 					Returned = string.Format("Exception occurred: {0}.", e.Message);
@@ -125,7 +125,7 @@ namespace SimpleComputation.WpfDemo {
 		}
 
 
-		private async void RunSimpleComputation() {
+		private void RunSimpleComputation() {
 			var comp = Wrap(Computation.Create(
 				(ComputationProgress p) => {
 					p.UpdateStatus("Computing something interesting...");
