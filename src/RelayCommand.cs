@@ -1,13 +1,12 @@
 using System;
 using System.Windows.Input;
-using System.Runtime.CompilerServices;
 
 namespace SimpleComputation.WpfDemo {
 	/// <summary>
 	/// Command whose enabled state is recomputed only when RaiseCanExecuteChanged is called, never
 	/// automatically.
 	/// </summary>
-	public class RelayCommand : System.Windows.Input.ICommand {
+	public class RelayCommand : ICommand {
 		private Action onExecute;
 		private Func<bool> canExecute;
 
